@@ -17,8 +17,8 @@ namespace Fenravio.Converter.Utils
             // Failures inside the fallback are logged but not rethrown, so callers never see them.
             try
             {
-                excelFile = GemBox.Spreadsheet.ExcelFile.Load(filename, LoadOptions.XlsxDefault);
-                excelFile.Save(newFilename, SaveOptions.XlsDefault);
+                excelFile = GemBox.Spreadsheet.ExcelFile.Load(filename);
+                excelFile.Save(newFilename, SaveOptions.XlsxDefault);
             }
             catch (Exception ex)
             {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Fenravio.Parsing;
 using Fenravio.Util;
-using Fenravio.BellaTro.Extensions;
 using System.Text.RegularExpressions;
 
 namespace Fenravio.BellaTro.DataModel
@@ -181,7 +180,7 @@ namespace Fenravio.BellaTro.DataModel
             }
             else
             {
-                String filenameString = "ExternalFileReference";
+                String filenameString = FileName;
                 Dictionary<int, string> externalFilesLookup = Cell.Worksheet.Spreadsheet.ExternalFilesLookup;
                 int number;
                 // A numeric file name is treated as an index into the workbook's external-file
@@ -189,19 +188,20 @@ namespace Fenravio.BellaTro.DataModel
                 if (Int32.TryParse(FileName, out number))
                 {
                     //Fix for external references in Gembox Spreadsheet
-                    if (externalFilesLookup != null && externalFilesLookup.TryGetValue(number, out filenameString))
+                    string linkTarget;
+                    if (externalFilesLookup != null && externalFilesLookup.TryGetValue(number, out linkTarget))
                     {
-                        filenameString = AuxFiles.GetPartAfterSlash(FileName);
-                        filenameString = FileName.Replace("%20", " "); //Only replace '%20' with ' ' if we really get a number, otherwise we might break filepaths
+                        filenameString = AuxFiles.GetPartAfterSlash(linkTarget);
+                        filenameString = filenameString.Replace("%20", " "); //Only replace '%20' with ' ' if we really get a number, otherwise we might break filepaths
                     }
                 }
                 String FullWorksheetFormat = "[{0}]{1}";
                 // External sheets are looked up and registered under the name "[file]sheet", so
                 // later references to the same external sheet reuse one placeholder.
-                Worksheet first = allWorksheets.FirstOrDefault(x => x.Name == String.Format(FullWorksheetFormat, FileName, Worksheet));
+                Worksheet first = allWorksheets.FirstOrDefault(x => x.Name == String.Format(FullWorksheetFormat, filenameString, Worksheet));
                 if (first == null)
                 {
-                    first = new Worksheet(Cell.Worksheet.Spreadsheet, String.Format(FullWorksheetFormat, FileName, Worksheet));
+                    first = new Worksheet(Cell.Worksheet.Spreadsheet, String.Format(FullWorksheetFormat, filenameString, Worksheet));
                     allWorksheets.Add(first);
                     // The placeholder external sheet gets a fixed lower-right corner of column 26,
                     // row 100, and a rank after every existing sheet.

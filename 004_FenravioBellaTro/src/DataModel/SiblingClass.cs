@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Fenravio.BellaTro.Domain.DataModel;
-using Fenravio.BellaTro.Domain.Exceptions;
 using Fenravio.BellaTro.SmellAnalyzer.DataModel;
 using Fenravio.BellaTro.SmellAnalyzer.Preprocessors;
 using Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer;

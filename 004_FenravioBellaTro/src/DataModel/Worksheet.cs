@@ -260,7 +260,7 @@ namespace Fenravio.BellaTro.DataModel
 
             Log.Trace("{0}: sheet #{1}, {2}; analyzing {3} rows. ", Spreadsheet.Filename, Rank, Name, inputSheet.Rows.Count);
 
-            Visibility = inputSheet.Visibility;
+            Visibility = (global::BellaTro.Domain.Worksheet.VisibilityType)inputSheet.Visibility;
             // ExtractCells runs last and sets LowerRightCellLocation, which UnrollRange and
             // DetermineDataBlocks read afterwards.
             ExtractRowsAndColumns(inputSheet);

@@ -96,13 +96,15 @@ namespace Fenravio.BellaTro.SmellAnalyzer
                                     new SumIncludesSubtotalsAnalyzer(),
                                     new ConditionalComplexity(),
                                     new UnexpectedRange.UnexpectedRangeAnalyzer(),
-                                    new ApproximateLookupAnalyzer()
+                                    new ApproximateLookupAnalyzer(),
+                                    new CircleChainAnalyzer()
                                 };
         }
 
         public void RegisterPreprocessors()
         {
             this.Preprocessors.Add(new GemboxPreprocessor());
+            this.Preprocessors.Add(new SpireXlsPreprocessor());
         }
 
         /// <summary>
@@ -111,9 +113,12 @@ namespace Fenravio.BellaTro.SmellAnalyzer
         public void WriteProgress(string text)
         {
             Worker.ReportProgress(0, text);
-            // Invoking an empty delegate at Background priority lets the current dispatcher handle
-            // queued work first, so the progress text can show up before the next step blocks.
-            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
+            // Running a frame until a Background-priority callback ends it lets the current
+            // dispatcher handle queued work first, so the progress text can show up before the
+            // next step blocks.
+            var frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(f => { ((DispatcherFrame)f).Continue = false; return null; }), frame);
+            Dispatcher.PushFrame(frame);
         }
 
         public void Dispose()
@@ -148,8 +153,8 @@ namespace Fenravio.BellaTro.SmellAnalyzer
         }
 
         /// <summary>
-        /// deleteConvertedFiles is not read. The converted copy is deleted whenever its name
-        /// differs from Filename.
+        /// With deleteConvertedFiles set, the converted copy is deleted when its name differs
+        /// from Filename.
         /// </summary>
         public void RunAnalysis(bool deleteConvertedFiles = true)
         {
@@ -173,20 +178,19 @@ namespace Fenravio.BellaTro.SmellAnalyzer
 
                 // The source workbook is never deleted, only a converted copy that has a different
                 // name.
-                if (spreadsheet.ConvertedFilename != Filename)
+                if (deleteConvertedFiles && spreadsheet.ConvertedFilename != Filename)
                 {
                     CleanAnalysisArtifacts(spreadsheet.ConvertedFilename);
                 }
 
-                // The event is published before the success flag is set, so a subscriber may see
-                // the flag unset.
-                NotificationUtil.Instance.PublishAsync(new WorkbookProcessedEvent() { Payload = new WorkbookProcessedEventPayload() { Workbook = Spreadsheet, Smells = DetectedSmells } });
                 Spreadsheet.SetAnalysisSucceeded(true);
+                NotificationUtil.Instance.PublishAsync(new WorkbookProcessedEvent() { Payload = new WorkbookProcessedEventPayload() { Workbook = Spreadsheet, Smells = DetectedSmells } });
             }
             catch (FileFormatException ffe)
             {
-                // The Spreadsheet property is only assigned after LoadSheet returns. If loading
-                // fails on the first run, this can be null and the catch handler itself throws.
+                // The Spreadsheet property is only assigned after LoadSheet returns, so a load
+                // that fails on the first run gets a spreadsheet here to carry the error.
+                Spreadsheet = Spreadsheet ?? new Spreadsheet(Path.GetFileName(Filename));
                 Spreadsheet.SetAnalysisSucceeded(
                     false, 
                     "The file could not be read. " + Environment.NewLine +
@@ -197,6 +201,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
             }
             catch (IOException ex)
             {
+                Spreadsheet = Spreadsheet ?? new Spreadsheet(Path.GetFileName(Filename));
                 Spreadsheet.SetAnalysisSucceeded(
                     false,
                     "The file could not be read. " + Environment.NewLine + Environment.NewLine

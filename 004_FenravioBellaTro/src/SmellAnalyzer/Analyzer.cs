@@ -1,26 +1,13 @@
 using System;
 using Fenravio.Util;
 using Fenravio.BellaTro.DataModel;
-using Fenravio.BellaTro.DataModel.Domain;
-using Location = Fenravio.BellaTro.DataModel.Location;
 using System.ComponentModel;
 using Fenravio.BellaTro.SmellAnalyzer.DataModel;
 using NLog;
-using Fenravio.BellaTro.Domain.Domain.DataModel;
-using BellaTro.Domain.Controllers;
-using Fenravio.BellaTro.Domain.Utilities;
 using BellaTro.Infrastructure.FileOperation;
 
 namespace Fenravio.BellaTro.SmellAnalyzer
 {
-    public interface IAnalyzer
-    {
-        void Analyze(string excelFile, bool deleteConvertedFiles);
-        void AddListener(Action<string> reportProgress);
-        Spreadsheet GetResult();
-        bool AddVisualization { set; get; }
-    }
-
     public class DefaultAnalyzer : IAnalyzer
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();

@@ -57,6 +57,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
             {
                 filesContainer.GemboxWorkbook = GemBoxLoad(inputFilename);
             }
+            filesContainer.SpireXlsWorkbook = SpireXlsLoad(filesContainer.ProcessedWorkbookFilename) ?? SpireXlsLoad(inputFilename);
 
             return filesContainer;
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Fenravio.BellaTro.DataModel;
 using Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer;
 using Fenravio.Parsing;
-using Reference = Fenravio.Parsing.Reference;
 using BellaTro.Infrastructure.AppUtils;
 using BellaTro.Domain.Observation;
 

@@ -3,7 +3,6 @@ using Fenravio.BellaTro.DataModel;
 using System.Collections.Generic;
 using System.Linq;
 using Fenravio.Parsing;
-using Fenravio.BellaTro.Core;
 using BellaTro.Domain.Observation;
 using BellaTro.Infrastructure.Extensions;
 using NLog;

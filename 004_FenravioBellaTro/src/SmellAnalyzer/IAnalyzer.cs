@@ -15,5 +15,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
         void AddListener(Action<string> reportProgress);
 
         Fenravio.BellaTro.DataModel.Spreadsheet GetResult();
+
+        bool AddVisualization { set; get; }
     }
 }

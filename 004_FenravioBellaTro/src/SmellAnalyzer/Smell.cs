@@ -44,8 +44,8 @@ namespace Fenravio.BellaTro.SmellAnalyzer
         /// <param name="refactoringType">The type of refactoring that has been suggested for the smell.</param>
         /// <param name="refactoringArguments">The arguments to go with the refactoring</param>
         /// <param name="explanationArguments">The arguments to go with the refactoring explanation</param>
-        /// <param name="location">The location of the observation.</param>
-        public Smell(ObservationType analysisType, object source, RiskSourceType sourceType, int riskValue, RefactoringType refactoringType, IList<string> refactoringArguments = null, IList<string> explanationArguments = null, string location = null)
+        /// <param name="locationString">The location of the observation.</param>
+        public Smell(ObservationType analysisType, object source, RiskSourceType sourceType, int riskValue, RefactoringType refactoringType, IList<string> refactoringArguments = null, IList<string> explanationArguments = null, string locationString = null)
         {
             // Id, CellId, Worksheet and WorksheetId are not set here; they keep Guid.Empty and
             // null until assigned.
@@ -53,7 +53,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
             this.Source = source;
             this.SourceType = sourceType;
             this.RiskValue = riskValue;
-            this.Location = location;
+            this.Location = locationString;
             // A Refactoring is always created, even when both argument lists are null; those nulls
             // are passed straight to it.
             this.Refactoring = new Refactoring(refactoringArguments, explanationArguments)

@@ -42,7 +42,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
             {
                 // Only relationship parts of external links are read; the key for each comes from
                 // its file name.
-                foreach (var entry in zip.SelectEntries("*.xml.rels", @"xl\externalLinks\_rels\"))
+                foreach (var entry in zip.SelectEntries("*.xml.rels", "xl/externalLinks/_rels"))
                     using (var ms = new MemoryStream())
                     {
                         entry.Extract(ms);

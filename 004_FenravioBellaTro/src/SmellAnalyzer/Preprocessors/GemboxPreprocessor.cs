@@ -26,9 +26,9 @@ namespace Fenravio.BellaTro.SmellAnalyzer.Preprocessors
                 /* Add sheet names to the worksheets */
                 spreadsheet.Worksheets.Clear();
                 // Worksheets are rebuilt from the GemBox workbook, with Rank set to each sheet's
-                // zero-based position.
+                // one-based position, as Excel numbers the sheet parts.
                 for (int i = 0; i < container.GemboxWorkbook.Worksheets.Count; i++)
-                    spreadsheet.Worksheets.Add(new Worksheet(spreadsheet, null) { Name = container.GemboxWorkbook.Worksheets[i].Name, Rank = i });
+                    spreadsheet.Worksheets.Add(new Worksheet(spreadsheet, null) { Name = container.GemboxWorkbook.Worksheets[i].Name, Rank = i + 1 });
                 spreadsheet.CreateNamedRangeLookup(container.GemboxWorkbook);
             }
             catch (Exception e)

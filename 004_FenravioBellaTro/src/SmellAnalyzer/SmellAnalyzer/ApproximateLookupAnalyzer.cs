@@ -1,5 +1,4 @@
 using Fenravio.BellaTro.DataModel;
-using Fenravio.BellaTro.DataModel.Analyzers;
 using Fenravio.BellaTro.SmellAnalyzer.Processors;
 using System;
 using System.Collections.Generic;

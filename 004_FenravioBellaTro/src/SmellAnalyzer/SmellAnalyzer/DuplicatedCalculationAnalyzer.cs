@@ -1,7 +1,6 @@
 using BellaTro.Domain.Observation;
 
 using Fenravio.BellaTro.DataModel;
-using Fenravio.BellaTro.SmellAnalyzer.Extensions;
 
 using Fenravio.Util;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Fenravio.BellaTro.DataModel;
 using Fenravio.BellaTro.SmellAnalyzer.DataModel;
 using BellaTro.Domain.Observation;
-using BellaTro.Domain.Region;
 
 namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
 {

@@ -1,0 +1,153 @@
+// Stand-in for the GemBox.Spreadsheet library, working on NPOI.
+
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using GemBox.Spreadsheet.Charts;
+using NPOI.SS.UserModel;
+using NPOI.SS.Util;
+using NPOI.XSSF.UserModel;
+
+namespace GemBox.Spreadsheet
+{
+    /// <summary>
+    /// How a sheet is shown.
+    /// </summary>
+    public enum SheetVisibility
+    {
+        Visible,
+        Hidden,
+        VeryHidden
+    }
+
+    /// <summary>
+    /// The sheets of a workbook: count, index and enumeration.
+    /// </summary>
+    public class ExcelWorksheetCollection : ReadOnlyCollection<ExcelWorksheet>
+    {
+        internal ExcelWorksheetCollection(IList<ExcelWorksheet> worksheets)
+            : base(worksheets)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A sheet over an NPOI sheet.
+    /// </summary>
+    public class ExcelWorksheet
+    {
+        private readonly IWorkbook _workbook;
+        private readonly ISheet _sheet;
+        private List<CellRangeAddress> _mergedRegions;
+        private NamedRangeCollection _namedRanges;
+        private ChartCollection _charts;
+
+        internal ExcelWorksheet(IWorkbook workbook, int index)
+        {
+            _workbook = workbook;
+            _sheet = workbook.GetSheetAt(index);
+            Visibility = workbook.IsSheetVeryHidden(index) ? SheetVisibility.VeryHidden : workbook.IsSheetHidden(index) ? SheetVisibility.Hidden : SheetVisibility.Visible;
+            Rows = new ExcelRowCollection(_sheet);
+            Columns = new ExcelColumnCollection(_sheet);
+            Cells = new ExcelCellCollection(this, _sheet);
+        }
+
+        /// <summary>
+        /// The sheet name.
+        /// </summary>
+        public string Name => _sheet.SheetName;
+
+        /// <summary>
+        /// Whether the sheet is visible, hidden or very hidden.
+        /// </summary>
+        public SheetVisibility Visibility { get; }
+
+        /// <summary>
+        /// The rows up to the last used one.
+        /// </summary>
+        public ExcelRowCollection Rows { get; }
+
+        /// <summary>
+        /// The columns, by index.
+        /// </summary>
+        public ExcelColumnCollection Columns { get; }
+
+        /// <summary>
+        /// The cells, by row and column index.
+        /// </summary>
+        public ExcelCellCollection Cells { get; }
+
+        /// <summary>
+        /// The workbook's defined names whose range lies on this sheet.
+        /// </summary>
+        public NamedRangeCollection NamedRanges => _namedRanges ?? (_namedRanges = new NamedRangeCollection(ReadNamedRanges()));
+
+        /// <summary>
+        /// The charts drawn on the sheet (xlsx only; none for xls).
+        /// </summary>
+        public ChartCollection Charts => _charts ?? (_charts = new ChartCollection(ReadCharts()));
+
+        /// <summary>
+        /// The number of columns up to the last used cell of the widest row.
+        /// </summary>
+        public int CalculateMaxUsedColumns()
+        {
+            return _sheet.Cast<IRow>().Select(row => (int)row.LastCellNum).DefaultIfEmpty(0).Max(count => System.Math.Max(count, 0));
+        }
+
+        /// <summary>
+        /// The merged range holding the cell, or null.
+        /// </summary>
+        internal CellRange FindMergedRange(int row, int column)
+        {
+            _mergedRegions = _mergedRegions ?? _sheet.MergedRegions;
+            var region = _mergedRegions.FirstOrDefault(r => r.IsInRange(row, column));
+            return region == null ? null : new CellRange(region);
+        }
+
+        private List<NamedRange> ReadNamedRanges()
+        {
+            var result = new List<NamedRange>();
+            foreach (var name in _workbook.GetAllNames())
+            {
+                AreaReference area;
+                try
+                {
+                    if (name.IsFunctionName || name.IsDeleted || !AreaReference.IsContiguous(name.RefersToFormula))
+                    {
+                        continue;
+                    }
+                    area = new AreaReference(name.RefersToFormula, _workbook.SpreadsheetVersion);
+                }
+                catch (System.Exception)
+                {
+                    // Names holding constants, functions or #REF! lie on no sheet.
+                    continue;
+                }
+                if (area.FirstCell.SheetName == Name)
+                {
+                    var range = new CellRangeAddress(area.FirstCell.Row, area.LastCell.Row, area.FirstCell.Col, area.LastCell.Col);
+                    result.Add(new NamedRange(name.NameName, new CellRange(range)));
+                }
+            }
+            return result;
+        }
+
+        private List<ExcelChart> ReadCharts()
+        {
+            var result = new List<ExcelChart>();
+            if ((_sheet as XSSFSheet)?.GetDrawingPatriarch() is XSSFDrawing drawing)
+            {
+                foreach (var chart in drawing.GetCharts())
+                {
+                    var type = ExcelChart.ReadType(chart);
+                    if (type != null)
+                    {
+                        result.Add(new ExcelChart(type.Value, chart.Title?.String));
+                    }
+                }
+            }
+            return result;
+        }
+    }
+}
