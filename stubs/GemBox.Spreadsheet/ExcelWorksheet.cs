@@ -1,5 +1,6 @@
 // Stand-in for the GemBox.Spreadsheet library, working on NPOI.
 
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -41,6 +42,7 @@ namespace GemBox.Spreadsheet
         private List<CellRangeAddress> _mergedRegions;
         private NamedRangeCollection _namedRanges;
         private ChartCollection _charts;
+        private int? _maxUsedColumns;
 
         internal ExcelWorksheet(IWorkbook workbook, int index)
         {
@@ -88,21 +90,21 @@ namespace GemBox.Spreadsheet
         public ChartCollection Charts => _charts ?? (_charts = new ChartCollection(ReadCharts()));
 
         /// <summary>
-        /// The number of columns up to the last used cell of the widest row.
+        /// The number of columns up to the last used cell of the widest row (computed once, as the model is read-only).
         /// </summary>
         public int CalculateMaxUsedColumns()
         {
-            return _sheet.Cast<IRow>().Select(row => (int)row.LastCellNum).DefaultIfEmpty(0).Max(count => System.Math.Max(count, 0));
+            return _maxUsedColumns ?? (int)(_maxUsedColumns = _sheet.Cast<IRow>().Select(row => Math.Max((int)row.LastCellNum, 0)).DefaultIfEmpty(0).Max());
         }
 
         /// <summary>
         /// The merged range holding the cell, or null.
         /// </summary>
-        internal CellRange FindMergedRange(int row, int column)
+        internal ExcelCellRange FindMergedRange(int row, int column)
         {
             _mergedRegions = _mergedRegions ?? _sheet.MergedRegions;
             var region = _mergedRegions.FirstOrDefault(r => r.IsInRange(row, column));
-            return region == null ? null : new CellRange(region);
+            return region == null ? null : new ExcelCellRange(region);
         }
 
         private List<NamedRange> ReadNamedRanges()
@@ -119,7 +121,7 @@ namespace GemBox.Spreadsheet
                     }
                     area = new AreaReference(name.RefersToFormula, _workbook.SpreadsheetVersion);
                 }
-                catch (System.Exception)
+                catch (Exception)
                 {
                     // Names holding constants, functions or #REF! lie on no sheet.
                     continue;
@@ -127,7 +129,7 @@ namespace GemBox.Spreadsheet
                 if (area.FirstCell.SheetName == Name)
                 {
                     var range = new CellRangeAddress(area.FirstCell.Row, area.LastCell.Row, area.FirstCell.Col, area.LastCell.Col);
-                    result.Add(new NamedRange(name.NameName, new CellRange(range)));
+                    result.Add(new NamedRange(name.NameName, new ExcelCellRange(range)));
                 }
             }
             return result;

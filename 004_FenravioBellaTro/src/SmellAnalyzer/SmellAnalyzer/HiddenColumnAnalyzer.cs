@@ -12,7 +12,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
 
         public HiddenColumnAnalyzer()
         {
-            AnalysisType = BellaTro.Domain.Observation.ObservationType.HiddenColumn;
+            AnalysisType = global::BellaTro.Domain.Observation.ObservationType.HiddenColumn;
         }
 
 
@@ -33,11 +33,11 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
             var markersString = string.Join(AppWideConfig.MarkerConfig.DefaultSeparator.ToString(), hiddenColumns.Select(x => x.Index.ToString()).ToList());
 
             var smell = new Smell(
-                BellaTro.Domain.Observation.ObservationType.HiddenColumn,
+                global::BellaTro.Domain.Observation.ObservationType.HiddenColumn,
                 firstHiddenColumn,
-                BellaTro.Domain.Observation.RiskSourceType.Direct,
+                global::BellaTro.Domain.Observation.RiskSourceType.Direct,
                 1,
-                BellaTro.Domain.Observation.RefactoringType.DeleteHiddenColumns,
+                global::BellaTro.Domain.Observation.RefactoringType.DeleteHiddenColumns,
                 GetExplanationArguments(hiddenColumns),
                 GetExplanationArguments(hiddenColumns),
                 markersString);

@@ -12,7 +12,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
 
         public HiddenFormulaAnalyzer()
         {
-            AnalysisType = BellaTro.Domain.Observation.ObservationType.Hidden;
+            AnalysisType = global::BellaTro.Domain.Observation.ObservationType.Hidden;
         }
 
 
@@ -29,11 +29,11 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
                 string markersString = string.Join(AppWideConfig.MarkerConfig.DefaultSeparator.ToString(), riskCells.GroupBy(x => x.IsMerged ? x.MergedRange.ToString() : x.Location.ToString()).Select(x => x.First()).Select(x => x.IsMerged ? x.MergedRange.ToString() : x.Location.ToString()).ToList());
 
                 var smell = new Smell(
-                    BellaTro.Domain.Observation.ObservationType.Hidden,
+                    global::BellaTro.Domain.Observation.ObservationType.Hidden,
                     firstCell,
-                    BellaTro.Domain.Observation.RiskSourceType.PreviewableData,
+                    global::BellaTro.Domain.Observation.RiskSourceType.PreviewableData,
                     1,
-                    BellaTro.Domain.Observation.RefactoringType.DeleteHiddenCells,
+                    global::BellaTro.Domain.Observation.RefactoringType.DeleteHiddenCells,
                     null,
                     GetExplanationArguments(riskCells),
                     markersString);

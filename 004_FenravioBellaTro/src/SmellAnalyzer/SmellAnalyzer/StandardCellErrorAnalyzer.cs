@@ -24,8 +24,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
                 .GroupBy(x => x.IsMerged ? x.MergedRange.ToString() : Guid.NewGuid().ToString())
                 .Select(x => x.First())
                 .Where(x => CalculateRiskValue(x) > 0)
-                .Select(x => x.Content)
-                .GroupBy(x => x);
+                .GroupBy(x => x.Content);
 
             foreach (var errorFormula in pushedErrorFormulas)
             {

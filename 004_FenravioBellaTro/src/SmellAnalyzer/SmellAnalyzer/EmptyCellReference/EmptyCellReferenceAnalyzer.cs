@@ -11,7 +11,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer.EmptyCellReference
 
         public EmptyCellReferenceAnalyzer()
         {
-            AnalysisType = BellaTro.Domain.Observation.ObservationType.EmptyCellReference;
+            AnalysisType = global::BellaTro.Domain.Observation.ObservationType.EmptyCellReference;
             _emptyCellReferenceSmellBuilder = new EmptyCellReferenceSmellBuilder();
             _emptyCellReferenceDetector = new EmptyCellReferenceDetector();
         }
