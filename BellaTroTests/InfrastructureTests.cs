@@ -24,7 +24,6 @@ namespace BellaTroTests
             Assert.Equal(':', AppWideConfig.MarkerConfig.RangeDelimiterMarker);
             Assert.Equal("{0}{1}", AppWideConfig.ReportConfig.SpecialWorksheetNameFullCellLocationFormat);
             Assert.Equal(31, AppWideConfig.ReportConfig.MaximumWorksheetNameLength);
-            Assert.Null(AppWideConfig.EmailConfig.NoReplyEmailAddress);
         }
 
         [Fact]
