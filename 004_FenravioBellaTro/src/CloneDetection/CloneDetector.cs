@@ -482,7 +482,7 @@ namespace Fenravio.BellaTro.CloneDetection
                     }
                     else
                     {
-                        List<Cell> dependents = F.GetTransitivePrecedents();
+                        List<Cell> dependents = C.GetTransitivePrecedents();
                         if (dependents != null)
                             if (!dependents.Contains(F))
                                 correctness++;
