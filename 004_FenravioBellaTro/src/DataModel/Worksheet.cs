@@ -381,9 +381,9 @@ namespace Fenravio.BellaTro.DataModel
 
             for (var i = loc1.Column; i <= loc2.Column; i++)
             {
-                // The cap also applies to explicit ranges, so a range reaching past
-                // maxNumSheetRows stops there.
-                for (var j = loc1.Row; j <= Math.Min(loc2.Row, maxNumSheetRows); j++)
+                // The cap also applies to explicit ranges, so a range reaching past the
+                // maxNumSheetRows rows stops at the last of them.
+                for (var j = loc1.Row; j <= Math.Min(loc2.Row, maxNumSheetRows - 1); j++)
                 {
                     var newRef = new Location(i, j).ToString();
                     if (sheetRange)
