@@ -145,7 +145,7 @@ namespace BellaTroTests
         {
             var memory = new MemoryTarget("memory") { Layout = "${logger}|${level}|${message}" };
             var config = new LoggingConfiguration();
-            config.AddRuleForAllLevels(memory);
+            config.AddRuleForAllLevels(memory, "LEGACY");
 
             WithNLogConfiguration(config, () => Logging.Log("analysis started"));
 
