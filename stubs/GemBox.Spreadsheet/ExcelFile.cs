@@ -1,6 +1,7 @@
 // Stand-in for the GemBox.Spreadsheet library, working on NPOI.
 
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NPOI.HSSF.UserModel;
@@ -27,14 +28,14 @@ namespace GemBox.Spreadsheet
         private ExcelFile(IWorkbook workbook)
         {
             _workbook = workbook;
-            Worksheets = new ExcelWorksheetCollection(Enumerable.Range(0, workbook.NumberOfSheets).Select(i => new ExcelWorksheet(workbook, i)).ToList());
+            Worksheets = Enumerable.Range(0, workbook.NumberOfSheets).Select(i => new ExcelWorksheet(workbook, i)).ToList();
             DocumentProperties = new DocumentProperties(workbook);
         }
 
         /// <summary>
         /// The sheets in workbook order.
         /// </summary>
-        public ExcelWorksheetCollection Worksheets { get; }
+        public IReadOnlyList<ExcelWorksheet> Worksheets { get; }
 
         /// <summary>
         /// The document properties the file has.

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using GemBox.Spreadsheet.Charts;
 using NPOI.SS.UserModel;
@@ -22,17 +21,6 @@ namespace GemBox.Spreadsheet
     }
 
     /// <summary>
-    /// The sheets of a workbook: count, index and enumeration.
-    /// </summary>
-    public class ExcelWorksheetCollection : ReadOnlyCollection<ExcelWorksheet>
-    {
-        internal ExcelWorksheetCollection(IList<ExcelWorksheet> worksheets)
-            : base(worksheets)
-        {
-        }
-    }
-
-    /// <summary>
     /// A sheet over an NPOI sheet.
     /// </summary>
     public class ExcelWorksheet
@@ -40,8 +28,8 @@ namespace GemBox.Spreadsheet
         private readonly IWorkbook _workbook;
         private readonly ISheet _sheet;
         private List<CellRangeAddress> _mergedRegions;
-        private NamedRangeCollection _namedRanges;
-        private ChartCollection _charts;
+        private IReadOnlyList<NamedRange> _namedRanges;
+        private IReadOnlyList<ExcelChart> _charts;
         private int? _maxUsedColumns;
 
         internal ExcelWorksheet(IWorkbook workbook, int index)
@@ -82,12 +70,12 @@ namespace GemBox.Spreadsheet
         /// <summary>
         /// The workbook's defined names whose range lies on this sheet.
         /// </summary>
-        public NamedRangeCollection NamedRanges => _namedRanges ?? (_namedRanges = new NamedRangeCollection(ReadNamedRanges()));
+        public IReadOnlyList<NamedRange> NamedRanges => _namedRanges ?? (_namedRanges = ReadNamedRanges());
 
         /// <summary>
         /// The charts drawn on the sheet (xlsx only; none for xls).
         /// </summary>
-        public ChartCollection Charts => _charts ?? (_charts = new ChartCollection(ReadCharts()));
+        public IReadOnlyList<ExcelChart> Charts => _charts ?? (_charts = ReadCharts());
 
         /// <summary>
         /// The number of columns up to the last used cell of the widest row (computed once, as the model is read-only).

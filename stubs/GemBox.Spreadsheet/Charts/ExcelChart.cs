@@ -1,7 +1,5 @@
 // Stand-in for the GemBox.Spreadsheet library, working on NPOI.
 
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using NPOI.OpenXmlFormats.Dml.Chart;
 using NPOI.XSSF.UserModel;
 
@@ -23,17 +21,6 @@ namespace GemBox.Spreadsheet.Charts
         Scatter,
         Stock,
         Surface
-    }
-
-    /// <summary>
-    /// The charts of a sheet.
-    /// </summary>
-    public class ChartCollection : ReadOnlyCollection<ExcelChart>
-    {
-        internal ChartCollection(IList<ExcelChart> charts)
-            : base(charts)
-        {
-        }
     }
 
     /// <summary>
