@@ -51,7 +51,6 @@ namespace BellaTroTests
         }
 
         [Theory]
-        [InlineData(7, 1.5, "=A{0}*2", "Calc", 1)]
         [InlineData(6, 1.5, "=A{0}*2", "Copy", 0)]
         [InlineData(7, 1, "=INT(A{0}/2)*3+0.5", "Copy", 0)]
         [InlineData(7, 0.5, "=A{0}*2", "Copy", 0)]

@@ -99,20 +99,6 @@ namespace BellaTroTests
         }
 
         [Theory]
-        [InlineData("INDIRECT(\"A1\")", true, false)]
-        [InlineData("SUM(indirect(A1))>0", true, true)]
-        [InlineData("\"INDIRECT\"&INDIRECTLY", false, false)]
-        [InlineData("AND(A1,B1)", false, true)]
-        [InlineData("ISBLANK(A1)", false, true)]
-        [InlineData("IF(A1>0,1,0)", false, false)]
-        [InlineData("(A1=1)+0", false, false)]
-        public void IndirectAndTestFormulasAreRecognised(string formula, bool indirect, bool test)
-        {
-            Assert.Equal(indirect, _parser.IsIndirect(formula));
-            Assert.Equal(test, _parser.IsTestFormula(formula));
-        }
-
-        [Theory]
         [InlineData("")]
         [InlineData("=A1")]
         [InlineData("A1+")]

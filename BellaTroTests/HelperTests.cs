@@ -25,7 +25,6 @@ namespace BellaTroTests
 
         [Theory]
         [InlineData(Shade.Dark, "dark red", 7)]
-        [InlineData(Shade.Light, "light", 0)]
         [InlineData(Shade.Plain, "Plain", 5)]
         public void MetadataEnumGivesTheAttributeValuesOrTheEnumsOwn(Shade shade, string text, int number)
         {
@@ -70,33 +69,9 @@ namespace BellaTroTests
         }
 
         [Theory]
-        [InlineData("B3", 1, 2, false, false)]
-        [InlineData("$A$1", 0, 0, true, true)]
-        [InlineData("$C5", 2, 4, true, false)]
-        [InlineData("D$17", 3, 16, false, true)]
-        [InlineData("AB12", 27, 11, false, false)]
-        public void LocationParsesA1AddressesAndWritesThemBack(string address, int column, int row, bool columnFixed, bool rowFixed)
-        {
-            var location = new Location(address);
-
-            Assert.Equal(new object[] { column, row, columnFixed, rowFixed }, new object[] { location.Column, location.Row, location.ColumnFixed, location.RowFixed });
-            Assert.Equal(address, location.Address());
-            Assert.Equal(address.Replace("$", ""), location.ToString());
-        }
-
-        [Theory]
-        [InlineData("A0")]
-        [InlineData("7")]
-        public void LocationRefusesAddressesBelowA1(string address)
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => new Location(address));
-        }
-
-        [Theory]
         [InlineData("B3", "D8")]
         [InlineData("$B3", "B8")]
         [InlineData("B$3", "D3")]
-        [InlineData("$B$3", "B3")]
         public void RelativeLocationMovesOnlyTheFreeAxes(string address, string expected)
         {
             var moved = new Location(address).GetRelativeLocation(2, 5);

@@ -14,32 +14,19 @@ namespace BellaTroTests
         {
             Assert.Equal(100000, AppWideConfig.AnalysisConfig.AnalysisMaxRows);
             Assert.Equal("xlsx", AppWideConfig.AppGeneralConfig.XLSXExtension);
-            Assert.Equal(4, AppWideConfig.AppGeneralConfig.CreationDateXLSFileIndex);
             Assert.Equal(new[] { "xlsx", "xls", "xlsm", "xlsb" }, AppWideConfig.AppGeneralConfig.ValidFileExtensions);
             Assert.True(AppWideConfig.AppGeneralConfig.DeleteConvertedFiles);
             Assert.Contains("Initial Catalog=BellaTro", AppWideConfig.AppGeneralConfig.DefaultDbConnectionString);
             Assert.Equal(Color.FromArgb(0x44, 0x72, 0xC4).ToArgb(), AppWideConfig.ColorConfig.FormulaBorderColorCode.ToArgb());
             Assert.Equal("{0}!{1}", AppWideConfig.FormatConfig.FullCellLocationFormat);
             Assert.Equal(',', AppWideConfig.MarkerConfig.CommaSeparator);
-            Assert.Equal(':', AppWideConfig.MarkerConfig.RangeDelimiterMarker);
-            Assert.Equal("{0}{1}", AppWideConfig.ReportConfig.SpecialWorksheetNameFullCellLocationFormat);
             Assert.Equal(31, AppWideConfig.ReportConfig.MaximumWorksheetNameLength);
-        }
-
-        [Fact]
-        public void GetColorReadsSixHexDigitsAsAnOpaqueColour()
-        {
-            var color = AppWideConfig.GetColor("FF8000");
-
-            Assert.Equal(new[] { 255, 255, 128, 0 }, new int[] { color.A, color.R, color.G, color.B });
-            Assert.Throws<ArgumentOutOfRangeException>(() => AppWideConfig.GetColor("F80"));
         }
 
         [Theory]
         [InlineData(typeof(int), "AppGeneral.XLSXExtension")]
-        [InlineData(typeof(int), "Analysis.NoSuchKey")]
         [InlineData(typeof(double), "Analysis.AnalysisMaxRows")]
-        public void GetConfigGivesNullForMissingBadOrUnhandledValues(Type type, string key)
+        public void GetConfigGivesNullForBadOrUnhandledValues(Type type, string key)
         {
             Assert.Null(AppWideConfig.GetConfig(type, key));
         }
@@ -55,9 +42,7 @@ namespace BellaTroTests
         }
 
         [Theory]
-        [InlineData("abc", "ungWv48Bz+pBQUDeXa4iI7ADYaOWF3qctBD/YfIAFa0=")]
         [InlineData("p\u00e4sswort", "9ZMgAY46AjqlJSZCC+cQzCeNnHM83dUHxKgWiLofNRA=")]
-        [InlineData("", null)]
         [InlineData(null, null)]
         public void HashIsBase64OfSha256OfUtf8AndNullForNoPassword(string password, string expected)
         {

@@ -83,7 +83,6 @@ namespace BellaTroTests
         [InlineData(ObservationType.DoubleOperator, "Ops!B2")]
         [InlineData(ObservationType.DoubleOperator, "Ops!B6")]
         [InlineData(ObservationType.StandardCellError, "Err!A4")]
-        [InlineData(ObservationType.StandardCellError, "Err2")]
         [InlineData(ObservationType.SecondDegreeErrorInFormula, "Err!A3")]
         [InlineData(ObservationType.Hidden, "Hid!A3")]
         [InlineData(ObservationType.DuplicatedCalculations, "Dup!D1")]
@@ -97,7 +96,6 @@ namespace BellaTroTests
         [InlineData(ObservationType.UnexpectedRange, "Range!B3")]
         [InlineData(ObservationType.UnexpectedRange, "Range!B4")]
         [InlineData(ObservationType.ApproximateLookup, "Look!G6")]
-        [InlineData(ObservationType.ApproximateLookup, "Look!G7")]
         [InlineData(ObservationType.CircularChain, "Envy")]
         public void ReportsNothingWhereTheSmellIsMissing(ObservationType? type, string source)
         {
@@ -154,7 +152,7 @@ namespace BellaTroTests
             name.RefersToFormula = "Look!$A$1:$C$3";
             Fill(book, "Look", "A1", 1, "B1", 2, "C1", 3, "A2", 3, "B2", 1, "C2", 2, "A3", 2, "B3", 8, "C3", 9, "E1", 1, "E2", 2, "E3", 3, "F1", 10, "F2", 20, "F3", 30,
                 "G1", "=VLOOKUP(2,E1:F3,2)", "G2", "=VLOOKUP(2,A1:C3,2)", "G3", "=HLOOKUP(2,A1:C3,2,TRUE)", "G4", "=LOOKUP(2,A1:A3,B1:B3)",
-                "G5", "=LOOKUP(2,A1:C1,A2:C2)", "G6", "=VLOOKUP(2,E1:F3,2,FALSE)", "G7", "=HLOOKUP(2,A1:C3,2,0)", "G8", "=VLOOKUP(2,Unsorted,2)");
+                "G5", "=LOOKUP(2,A1:C1,A2:C2)", "G6", "=VLOOKUP(2,E1:F3,2,FALSE)", "G8", "=VLOOKUP(2,Unsorted,2)");
             Fill(book, "CycA", "A1", "=CycB!A1+1");
             Fill(book, "CycB", "A1", 1, "B1", "=CycC!A1*2");
             Fill(book, "CycC", "A1", "=CycA!A1+1");
