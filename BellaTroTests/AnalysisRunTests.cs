@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using BellaTro.Domain.Observation;
@@ -6,6 +7,7 @@ using BellaTro.Infrastructure.Notifications;
 using Fenravio.BellaTro.SmellAnalyzer;
 using Fenravio.BellaTro.SmellAnalyzer.DTO;
 using Fenravio.Util;
+using Ionic.Zip;
 using NPOI.XSSF.UserModel;
 using Xunit;
 
@@ -19,14 +21,18 @@ namespace BellaTroTests
         [InlineData(false)]
         public void AnalyzesAnXlsThroughItsConvertedCopy(bool deleteConvertedFiles)
         {
-            var path = new SheetBuilder(true).Set("Data", "A1", 2).Set("Data", "B1", "=A1*1.19").Save("book.xls");
+            var builder = new SheetBuilder(true).Set("Data", "A1", 2);
+            var name = builder.Workbook.CreateName();
+            name.NameName = "Rate";
+            name.RefersToFormula = "Data!$A$1";
+            var path = builder.Set("Data", "B1", "=Rate*1.19").Save("book.xls");
             var analyzer = new DefaultAnalyzer();
 
             analyzer.Analyze(path, deleteConvertedFiles);
 
             var spreadsheet = analyzer.GetResult();
             Assert.Equal("book.xls", spreadsheet.Filename);
-            Assert.Equal("A1*1.19", spreadsheet.GetWorksheet("Data").GetCell("B1").Formula);
+            Assert.Equal("Rate*1.19", spreadsheet.GetWorksheet("Data").GetCell("B1").Formula);
             Assert.Contains(analyzer.AnalysisController.DetectedSmells, x => x.AnalysisType == ObservationType.NumberInFormulaSmell);
             Assert.True(File.Exists(path));
             Assert.Equal(!deleteConvertedFiles, File.Exists(Path.ChangeExtension(path, ".xlsx")));
@@ -47,6 +53,26 @@ namespace BellaTroTests
         }
 
         [Fact]
+        public void KeepsTheSheetOfACellThatHoldsANewerErrorValue()
+        {
+            var path = new SheetBuilder().Set("Data", "A1", "=B1/0").Set("Data", "B1", 2).Set("Data", "C1", "=B1*1.19").Save("book.xlsx");
+            using (var zip = ZipFile.Read(path))
+            {
+                string sheet;
+                using (var reader = new StreamReader(zip["xl/worksheets/sheet1.xml"].OpenReader()))
+                    sheet = reader.ReadToEnd();
+                zip.UpdateEntry("xl/worksheets/sheet1.xml", sheet.Replace("#DIV/0!", "#SPILL!"));
+                zip.Save();
+            }
+            var analyzer = new DefaultAnalyzer();
+
+            analyzer.Analyze(path);
+
+            Assert.Equal("#SPILL!", analyzer.GetResult().GetWorksheet("Data").GetCell("A1").Content);
+            Assert.Contains(analyzer.AnalysisController.DetectedSmells, x => x.AnalysisType == ObservationType.NumberInFormulaSmell);
+        }
+
+        [Fact]
         public void PublishesTheProcessedWorkbookWithItsSmells()
         {
             var path = new SheetBuilder().Set("Data", "A1", 2).Set("Data", "B1", "=A1*1.19").Save("book.xlsx");
@@ -62,10 +88,13 @@ namespace BellaTroTests
                 payload = candidate;
                 arrived.Set();
             });
+            var progress = new List<string>();
             var analyzer = new DefaultAnalyzer();
+            analyzer.AddListener(progress.Add);
 
             analyzer.Analyze(path);
 
+            Assert.Contains("Analysis Started", progress);
             Assert.True(arrived.Wait(TimeSpan.FromSeconds(30)));
             Assert.True(succeeded);
             Assert.Same(analyzer.GetResult(), payload.Workbook);

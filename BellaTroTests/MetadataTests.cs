@@ -4,6 +4,7 @@ using System.Linq;
 using BellaTro.Domain.Workbook;
 using Fenravio.BellaTro.SmellAnalyzer;
 using Ionic.Zip;
+using NPOI.HSSF.Record;
 using NPOI.HSSF.UserModel;
 using NPOI.OpenXmlFormats.Spreadsheet;
 using NPOI.SS;
@@ -100,22 +101,16 @@ namespace BellaTroTests
         }
 
         [Fact]
-        public void ReadsTheDocumentPropertiesOfAnXlsThroughItsConvertedCopy()
+        public void ReadsTheVersionAndCalculationModeOfAnXls()
         {
             var builder = new SheetBuilder(true).Set("Data", "A1", 1);
-            var workbook = (HSSFWorkbook)builder.Workbook;
-            workbook.CreateInformationProperties();
-            workbook.SummaryInformation.Author = "Ada";
-            workbook.SummaryInformation.Title = "Budget";
-            workbook.DocumentSummaryInformation.Company = "Acme";
-            var path = builder.Save("book.xls");
+            ((CalcModeRecord)((HSSFSheet)builder.Sheet("Data")).Sheet.FindFirstRecordBySid(CalcModeRecord.sid)).SetCalcMode(CalcModeRecord.MANUAL);
             var analyzer = new DefaultAnalyzer();
 
-            analyzer.Analyze(path);
+            analyzer.Analyze(builder.Save("book.xls"));
 
-            var metadata = analyzer.GetResult().Metadata;
-            Assert.Equal(new[] { "Ada", "Budget", "Acme" }, new[] { metadata.Authors, metadata.Title, metadata.Company });
-            Assert.Equal(new FileInfo(path).Length, metadata.Filesize);
+            Assert.Equal(SpreadsheetApplicationType.Excel97To2003, analyzer.GetResult().Metadata.SpreadsheetAppVersion);
+            Assert.Equal(WorkbookCalculationMode.Manual, analyzer.GetResult().Property.CalculationMode);
         }
 
         private static void AddChart(XSSFSheet sheet, string title, bool column)

@@ -1,6 +1,7 @@
 // Stand-in for the GemBox.Spreadsheet library, working on NPOI.
 
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 
 namespace GemBox.Spreadsheet
 {
@@ -65,7 +66,7 @@ namespace GemBox.Spreadsheet
                     case CellType.Boolean:
                         return _cell.BooleanCellValue;
                     case CellType.Error:
-                        return FormulaError.ForInt(_cell.ErrorCellValue).String;
+                        return _cell is XSSFCell ? ((XSSFCell)_cell).ErrorCellString : FormulaError.ForInt(_cell.ErrorCellValue).String;
                     default:
                         return null;
                 }

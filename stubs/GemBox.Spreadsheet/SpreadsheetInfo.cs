@@ -8,16 +8,10 @@ namespace GemBox.Spreadsheet
     public static class SpreadsheetInfo
     {
         /// <summary>
-        /// The key last given to <see cref="SetLicense"/>; the stand-in has no licensing and checks nothing.
-        /// </summary>
-        public static string LicenseKey { get; private set; }
-
-        /// <summary>
-        /// Keeps the key.
+        /// Takes the library key; the stand-in has no licensing and checks nothing.
         /// </summary>
         public static void SetLicense(string licenseKey)
         {
-            LicenseKey = licenseKey;
         }
     }
 }

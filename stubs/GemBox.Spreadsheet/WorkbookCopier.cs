@@ -2,7 +2,11 @@
 
 using System;
 using System.Collections.Generic;
+using NPOI.HSSF.Record;
+using NPOI.HSSF.UserModel;
+using NPOI.OpenXmlFormats.Spreadsheet;
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 
 namespace GemBox.Spreadsheet
 {
@@ -12,15 +16,19 @@ namespace GemBox.Spreadsheet
     internal static class WorkbookCopier
     {
         /// <summary>
-        /// Copies sheets (names, order, visibility), cells (values, formulas with their cached results,
-        /// number formats, hidden and locked flags), merged ranges, hidden rows and columns, defined names
-        /// and document properties; returns the target.
+        /// Copies sheets (names, order, visibility), defined names, cells (values, formulas with their
+        /// cached results, number formats, hidden flags), merged ranges, hidden rows and columns, the
+        /// calculation mode of an .xls copied to .xlsx and document properties; returns the target.
         /// </summary>
         public static IWorkbook Copy(IWorkbook source, IWorkbook target, DocumentProperties properties)
         {
             for (var i = 0; i < source.NumberOfSheets; i++)
             {
                 target.CreateSheet(source.GetSheetName(i));
+            }
+            foreach (var name in source.GetAllNames())
+            {
+                CopyName(name, target);
             }
             var styles = new Dictionary<string, ICellStyle>();
             var columns = Math.Min(source.SpreadsheetVersion.MaxColumns, target.SpreadsheetVersion.MaxColumns);
@@ -29,14 +37,9 @@ namespace GemBox.Spreadsheet
                 CopySheet(source.GetSheetAt(i), target.GetSheetAt(i), styles, columns);
                 target.SetSheetHidden(i, source.IsSheetVeryHidden(i) ? SheetState.VeryHidden : source.IsSheetHidden(i) ? SheetState.Hidden : SheetState.Visible);
             }
-            if (source.NumberOfSheets > 0)
+            if (source is HSSFWorkbook && target is XSSFWorkbook)
             {
-                target.SetActiveSheet(source.ActiveSheetIndex);
-                target.FirstVisibleTab = source.FirstVisibleTab;
-            }
-            foreach (var name in source.GetAllNames())
-            {
-                CopyName(name, target);
+                CopyCalculationMode((HSSFSheet)source.GetSheetAt(0), (XSSFWorkbook)target);
             }
             properties.WriteTo(target);
             return target;
@@ -100,21 +103,30 @@ namespace GemBox.Spreadsheet
         }
 
         /// <summary>
-        /// One target style per distinct number format, hidden and locked flag.
+        /// One target style per distinct number format and hidden flag.
         /// </summary>
         private static ICellStyle GetStyle(ICellStyle source, IWorkbook target, Dictionary<string, ICellStyle> styles)
         {
             var format = source.GetDataFormatString() ?? "General";
-            var key = format + "\n" + source.IsHidden + "\n" + source.IsLocked;
+            var key = format + "\n" + source.IsHidden;
             if (!styles.TryGetValue(key, out var style))
             {
                 style = target.CreateCellStyle();
                 style.DataFormat = target.CreateDataFormat().GetFormat(format);
                 style.IsHidden = source.IsHidden;
-                style.IsLocked = source.IsLocked;
                 styles.Add(key, style);
             }
             return style;
+        }
+
+        /// <summary>
+        /// Writes the CALCMODE of the .xls's first sheet as the workbook's calcPr.
+        /// </summary>
+        private static void CopyCalculationMode(HSSFSheet source, XSSFWorkbook target)
+        {
+            var mode = ((CalcModeRecord)source.Sheet.FindFirstRecordBySid(CalcModeRecord.sid)).GetCalcMode();
+            var calcMode = mode == CalcModeRecord.MANUAL ? ST_CalcMode.manual : mode == CalcModeRecord.AUTOMATIC_EXCEPT_TABLES ? ST_CalcMode.autoNoTable : ST_CalcMode.auto;
+            target.GetCTWorkbook().calcPr = new CT_CalcPr { calcMode = calcMode };
         }
 
         private static void CopyName(IName source, IWorkbook target)

@@ -1,10 +1,12 @@
-// Stand-in for Spire.Xls (commercial): a workbook read from the xlsx parts with DotNetZip.
+// Stand-in for Spire.Xls (commercial): a workbook read from the xlsx parts with DotNetZip, an .xls with NPOI.
 
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Ionic.Zip;
+using NPOI.HSSF.Record;
+using NPOI.HSSF.UserModel;
 using Spire.Xls.Core.Spreadsheet.PivotTables;
 
 namespace Spire.Xls
@@ -26,7 +28,8 @@ namespace Spire.Xls
         public IReadOnlyList<Worksheet> Worksheets => _worksheets;
 
         /// <summary>
-        /// Reads an xlsx file, or notes a 97-2003 (.xls) file; throws if the file cannot be read.
+        /// Reads an xlsx file, or the calculation mode of a 97-2003 (.xls) file; throws if the file
+        /// cannot be read.
         /// The flag is accepted for the callers' signature and not used.
         /// </summary>
         public void LoadFromFile(string fileName, bool flag)
@@ -40,7 +43,7 @@ namespace Spire.Xls
             if (header.SequenceEqual(CompoundFileSignature))
             {
                 Version = ExcelVersion.Version97to2003;
-                CalculationMode = ExcelCalculationMode.Automatic;
+                CalculationMode = ReadXlsCalculationMode(fileName);
                 return;
             }
 
@@ -68,6 +71,24 @@ namespace Spire.Xls
                 // 12, and an xlsx without a known AppVersion, is the first xlsx version.
                 default:
                     return ExcelVersion.Version2007;
+            }
+        }
+
+        /// <summary>The CALCMODE of the .xls's first sheet.</summary>
+        private static ExcelCalculationMode ReadXlsCalculationMode(string fileName)
+        {
+            using (var stream = File.OpenRead(fileName))
+            {
+                var sheet = (HSSFSheet)new HSSFWorkbook(stream).GetSheetAt(0);
+                switch (((CalcModeRecord)sheet.Sheet.FindFirstRecordBySid(CalcModeRecord.sid)).GetCalcMode())
+                {
+                    case CalcModeRecord.MANUAL:
+                        return ExcelCalculationMode.Manual;
+                    case CalcModeRecord.AUTOMATIC_EXCEPT_TABLES:
+                        return ExcelCalculationMode.AutomaticNoDataTables;
+                    default:
+                        return ExcelCalculationMode.Automatic;
+                }
             }
         }
 

@@ -57,7 +57,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
             {
                 filesContainer.GemboxWorkbook = GemBoxLoad(inputFilename);
             }
-            filesContainer.SpireXlsWorkbook = SpireXlsLoad(filesContainer.ProcessedWorkbookFilename) ?? SpireXlsLoad(inputFilename);
+            filesContainer.SpireXlsWorkbook = SpireXlsLoad(inputFilename);
 
             return filesContainer;
         }
