@@ -35,6 +35,11 @@ namespace BellaTroTests
         [InlineData("SUM(A:$C)+SUM($3:5)", "Column A:$C; Row $3:5")]
         [InlineData("Rate*Sheet2!Rates+Sheet2!Tax2020", "NamedRangeRef Rate; NamedRangeRef Sheet2!Rates; Cell Sheet2!TAX2020")]
         [InlineData("\"A1\"&B1&Sheet1!#REF!&XFE1", "Cell B1; NamedRangeRef XFE1")]
+        [InlineData("LARGE( ( A1:A3 , C1:C3 ) ,\n1 )", "CellRange A1:A3; CellRange C1:C3")]
+        [InlineData("A1 B1", "Cell A1; Cell B1")]
+        [InlineData("A1:INDEX(A:A,2)+OFFSET(A1,1,1):B5", "Cell A1; Column A:A; Cell A1; Cell B5")]
+        [InlineData("SUM(S!A1:S!A4,$A$1:B2:C3)", "CellRange S!A1:A4; CellRange $A$1:C3")]
+        [InlineData("#REF!A1+SUM(Table1[Col1],Table1[[#Headers],[Col1]],Table1[[#This Row],[Col1]],Table1[#All],Table1[],B1)", "Cell B1")]
         public void ReferencesAreReadWithSheetsBooksAndNames(string formula, string expected)
         {
             var references = Analyze(formula).References();
@@ -50,6 +55,8 @@ namespace BellaTroTests
         [InlineData("-A1%^2", "-,%,^", "-,%,^", 3, 0)]
         [InlineData("\"a\"&B1<>C1", "&,<>", "&,<>", 2, 0)]
         [InlineData("(A1)", "", "", 0, 0)]
+        [InlineData("SUM((A1,B1))", "SUM", "SUM", 1, 0)]
+        [InlineData("_xlfn.IFS(A1>0,#SPILL!,TRUE,#UNKNOWN!)", "IFS,>", "IFS,>", 2, 0)]
         public void OperationsAndDepthsFollowTheNesting(string formula, string functions, string operations, int depth, int conditionalDepth)
         {
             var analyzer = Analyze(formula);
@@ -65,6 +72,7 @@ namespace BellaTroTests
         [InlineData("SUM({1,-2;3.5,4})", "1,-2,3.5,4")]
         [InlineData("A1*5%+1E3+\"7\"", "5,1000")]
         [InlineData("Sheet2!A1+B2", "")]
+        [InlineData("A1*1.23456789+A2*123456789", "1.23456789,123456789")]
         public void FixedNumbersAreTheDistinctNumberLiterals(string formula, string expected)
         {
             Assert.Equal(expected, string.Join(",", Analyze(formula).GetFixedNumbers()));
@@ -120,7 +128,6 @@ namespace BellaTroTests
         [InlineData("A1)")]
         [InlineData("\"open")]
         [InlineData("1 @ 2")]
-        [InlineData("A1 B1")]
         [InlineData("Sheet1!")]
         public void TextThatIsNoFormulaThrows(string formula)
         {

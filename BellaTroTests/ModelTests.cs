@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Fenravio.BellaTro.DataModel;
 using Fenravio.BellaTro.SmellAnalyzer;
+using Fenravio.BellaTro.SmellAnalyzer.Processors;
 using Fenravio.Util;
 using NPOI.SS.UserModel;
 using NPOI.SS.UserModel.Charts;
@@ -58,6 +59,9 @@ namespace BellaTroTests
                 .Set("Refs", "A1", "=SUM(Model!A1:A100)").Set("Refs", "A2", "=SUM(Model:Other!A1)").Set("Refs", "A3", "=SUM(Rates)");
             builder.Set("Blocks", "A1", "Name").Set("Blocks", "B1", "Amount").Set("Blocks", "A2", "x").Set("Blocks", "B2", 3)
                 .Set("Blocks", "A3", "y").Set("Blocks", "B3", 4).Set("Blocks", "C4", "=B3*2").Set("Blocks", "C5", 7).Set("Blocks", "E1", 9);
+            for (var i = 1; i <= 3; i++)
+                builder.Set("Copies", "A" + i, i).Set("Copies", "D" + i, i).Set("Copies", "E" + i, i * 10)
+                    .Set("Copies", "B" + i, "=VLOOKUP(A" + i + ",$D$1:$E$3,2)").Set("Copies", "C" + i, "=SUM($A:$A)");
             var row = 0;
             foreach (var format in NumberFormats)
             {
@@ -124,6 +128,20 @@ namespace BellaTroTests
 
             Assert.Equal(precedents, Names(cell.GetPrecedents()));
             Assert.NotSame(cell, cell.SiblingClass.Cells[0]);
+        }
+
+        [Theory]
+        [InlineData("Copies!C1")]
+        [InlineData("Copies!C3")]
+        public void WholeColumnsStayWholeInCopiedFormulas(string address)
+        {
+            Assert.True(Get(address).ReferencedCellsOrRanges.Single().IsAnEntireRowOrColumn);
+        }
+
+        [Fact]
+        public void CopiedLookupsFindTheirTable()
+        {
+            Assert.Equal("D1:E3", new CellLookupProcessor().GetLookupReference(Get("Copies!B3")).LookupReference.LocationString);
         }
 
         [Theory]

@@ -60,17 +60,17 @@ namespace Fenravio.Parsing
         /// <summary>
         /// The number literals, each value once, in order of appearance.
         /// </summary>
-        public IEnumerable<float> FixedNumbers()
+        public IEnumerable<double> FixedNumbers()
         {
-            return Nodes().OfType<NumberNode>().OrderBy(node => node.Position).Select(node => (float)node.Value).Distinct().ToList();
+            return Nodes().OfType<NumberNode>().OrderBy(node => node.Position).Select(node => node.Value).Distinct().ToList();
         }
 
         /// <summary>
-        /// The numbers of FixedNumbers as invariant text.
+        /// The numbers of FixedNumbers as invariant text, every digit the formula holds kept.
         /// </summary>
         public List<string> GetFixedNumbers()
         {
-            return FixedNumbers().Select(number => number.ToString(CultureInfo.InvariantCulture)).ToList();
+            return FixedNumbers().Select(number => number.ToString("R", CultureInfo.InvariantCulture)).ToList();
         }
 
         /// <summary>
@@ -100,11 +100,11 @@ namespace Fenravio.Parsing
 
         /// <summary>
         /// One reference per cell, range, row, column or defined name (NamedRangeRef) in the
-        /// formula, in order of appearance.
+        /// formula, in order of appearance; table references and "#REF!" give none.
         /// </summary>
         public List<ParserReference> References()
         {
-            return Nodes().OfType<ReferenceNode>().Select(node => node.Reference).ToList();
+            return Nodes().OfType<ReferenceNode>().Select(node => node.Reference).Where(reference => reference != null).ToList();
         }
 
         /// <summary>

@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.RegularExpressions;
+using Fenravio.Util;
 
 namespace Fenravio.Parsing
 {
     /// <summary>
     /// Recursive-descent parser from tokens to a parse tree. Binding from loose to tight:
-    /// comparisons, "&amp;", "+ -", "* /", "^", postfix "%", prefix "+ -", then operands.
+    /// comparisons, "&amp;", "+ -", "* /", "^", postfix "%", prefix "+ -", intersection " ",
+    /// range ":", then operands; a "," inside bare parentheses is a union.
     /// </summary>
     internal sealed class FormulaParser
     {
@@ -17,6 +20,8 @@ namespace Fenravio.Parsing
             new[] { "*", "/" },
             new[] { "^" }
         };
+
+        private static readonly Regex StoredPrefix = new Regex(@"^(?:_xlfn\.|_xlws\.)+", RegexOptions.IgnoreCase);
 
         private readonly string _formula;
         private readonly List<Token> _tokens;
@@ -86,7 +91,65 @@ namespace Fenravio.Parsing
                 return new OperationNode(op.Position, op.Value, false, new List<Node> { ParseUnary() });
             }
 
-            return ParsePrimary();
+            return ParseIntersection();
+        }
+
+        private Node ParseIntersection()
+        {
+            Node node = ParseRange();
+            while ((Current.Kind == TokenKind.Reference || Current.Kind == TokenKind.Function || Current.Kind == TokenKind.OpenParen) && char.IsWhiteSpace(_formula[Current.Position - 1]))
+            {
+                node = new ReferencePartsNode(Current.Position - 1, new List<Node> { node, ParseRange() });
+            }
+
+            return node;
+        }
+
+        private Node ParseRange()
+        {
+            Node node = ParsePrimary();
+            while (IsOperator(":"))
+            {
+                Token op = Advance();
+                node = Range(op.Position, node, ParsePrimary());
+            }
+
+            return node;
+        }
+
+        /// <summary>
+        /// Two parts joined by ":": one reference spanning both when both are addresses with the
+        /// same sheets and book, otherwise both parts.
+        /// </summary>
+        private static Node Range(int position, Node left, Node right)
+        {
+            ParserReference first = (left as ReferenceNode)?.Reference, last = (right as ReferenceNode)?.Reference;
+            if (first == null || last == null || first.MinLocation == null || last.MinLocation == null || first.Worksheet != last.Worksheet || first.LastWorksheet != last.LastWorksheet || first.FileName != last.FileName)
+            {
+                return new ReferencePartsNode(position, new List<Node> { left, right });
+            }
+
+            var reference = new ParserReference
+            {
+                ReferenceType = first.ReferenceType == last.ReferenceType && first.ReferenceType != ReferenceType.Cell ? first.ReferenceType : ReferenceType.CellRange,
+                Worksheet = first.Worksheet,
+                LastWorksheet = first.LastWorksheet,
+                FileName = first.FileName,
+                MinLocation = Corner(first.MinLocation, last.MinLocation, true),
+                MaxLocation = Corner(first.MaxLocation, last.MaxLocation, false)
+            };
+            reference.LocationString = reference.ToString().Replace("$", "");
+            return new ReferenceNode(left.Position, reference);
+        }
+
+        /// <summary>
+        /// The upper left corner of two locations, or the lower right one; each axis keeps its "$".
+        /// </summary>
+        private static Location Corner(Location one, Location other, bool upperLeft)
+        {
+            Location column = (one.Column <= other.Column) == upperLeft ? one : other;
+            Location row = (one.Row <= other.Row) == upperLeft ? one : other;
+            return new Location(column.Column, row.Row, column.ColumnFixed, row.RowFixed);
         }
 
         private Node ParsePrimary()
@@ -99,9 +162,15 @@ namespace Fenravio.Parsing
                 case TokenKind.Function:
                     return ParseArguments(token);
                 case TokenKind.OpenParen:
-                    Node inner = ParseExpression();
+                    var parts = new List<Node> { ParseExpression() };
+                    while (Current.Kind == TokenKind.Comma)
+                    {
+                        Advance();
+                        parts.Add(ParseExpression());
+                    }
+
                     Expect(TokenKind.CloseParen);
-                    return inner;
+                    return parts.Count == 1 ? parts[0] : new ReferencePartsNode(token.Position, parts);
                 case TokenKind.OpenBrace:
                     return ParseArray(token);
                 default:
@@ -129,7 +198,7 @@ namespace Fenravio.Parsing
 
             Token close = Expect(TokenKind.CloseParen);
             string text = _formula.Substring(function.Position, close.Position + 1 - function.Position);
-            return new OperationNode(function.Position, function.Value.ToUpperInvariant(), true, arguments, text);
+            return new OperationNode(function.Position, StoredPrefix.Replace(function.Value, "").ToUpperInvariant(), true, arguments, text);
         }
 
         private Node ParseArray(Token open)

@@ -92,7 +92,7 @@ namespace Fenravio.Parsing
     }
 
     /// <summary>
-    /// A reference or a defined name.
+    /// A reference or a defined name; a table reference, which names no cells, holds null.
     /// </summary>
     internal sealed class ReferenceNode : Node
     {
@@ -102,6 +102,25 @@ namespace Fenravio.Parsing
         }
 
         public ParserReference Reference { get; }
+    }
+
+    /// <summary>
+    /// Parts joined by an intersection (" "), a union (",") or a range (":") that is not one
+    /// address; it is no operation, so it adds no function and no depth.
+    /// </summary>
+    internal sealed class ReferencePartsNode : Node
+    {
+        public ReferencePartsNode(int position, List<Node> parts) : base(position)
+        {
+            Parts = parts;
+        }
+
+        public List<Node> Parts { get; }
+
+        public override IEnumerable<Node> Children
+        {
+            get { return Parts; }
+        }
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ namespace Fenravio.Parsing
         /// <summary>The external workbook as written between the brackets; otherwise null.</summary>
         public string FileName { get; set; }
 
-        /// <summary>The address as written, without the sheet, such as $A$1:B5; null for a name.</summary>
+        /// <summary>The address as written, without the sheet and without "$", such as A1:B5; null for a name.</summary>
         public string LocationString { get; set; }
 
         /// <summary>The defined name; null for an address.</summary>

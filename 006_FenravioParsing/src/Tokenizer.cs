@@ -48,14 +48,14 @@ namespace Fenravio.Parsing
         /// <summary>The index of the first character in the formula.</summary>
         public int Position { get; }
 
-        /// <summary>The reference or name, for Reference tokens.</summary>
+        /// <summary>The reference or name, for Reference tokens; null for a table reference.</summary>
         public ParserReference Reference { get; }
     }
 
     /// <summary>
     /// Splits a formula (without the leading "=") into tokens. A cell address, a range, whole
-    /// rows or columns and a defined name, each with its sheet or book prefix, become one
-    /// Reference token.
+    /// rows or columns, a defined name and a table reference, each with its sheet or book prefix,
+    /// become one Reference token; a table reference names no cells and holds no reference.
     /// </summary>
     internal sealed class Tokenizer
     {
@@ -71,8 +71,9 @@ namespace Fenravio.Parsing
         private static readonly Regex Area = new Regex(@"\G(?:(?<c1>" + Column + ")(?<r1>" + Row + ")(?::(?<c2>" + Column + ")(?<r2>" + Row + "))?|(?<c1>" + Column + "):(?<c2>" + Column + ")|(?<r1>" + Row + "):(?<r2>" + Row + "))");
         private static readonly Regex Identifier = new Regex(@"\G[\p{L}_\\][\p{L}\p{N}_.?\\]*");
         private static readonly Regex Number = new Regex(@"\G(?:[0-9]+\.?[0-9]*|\.[0-9]+)(?:[eE][+-]?[0-9]+)?");
-        private static readonly Regex ErrorLiteral = new Regex(@"\G#(?:NULL!|DIV/0!|VALUE!|REF!|NAME\?|NUM!|N/A|GETTING_DATA)", RegexOptions.IgnoreCase);
-        private static readonly Regex Operator = new Regex(@"\G(?:<>|<=|>=|[-+*/^&=<>%])");
+        private static readonly Regex ErrorLiteral = new Regex(@"\G#(?:NULL!|DIV/0!|VALUE!|REF!|NAME\?|NUM!|N/A|GETTING_DATA|SPILL!|CALC!|FIELD!|BLOCKED!|CONNECT!|BUSY!|UNKNOWN!)", RegexOptions.IgnoreCase);
+        private static readonly Regex TableSpecifier = new Regex(@"\G\[(?:[^\[\]']|'.|\[(?:[^\[\]']|'.)*\])*\]");
+        private static readonly Regex Operator = new Regex(@"\G(?:<>|<=|>=|[-+*/^&=<>%:])");
 
         private readonly string _formula;
         private int _position;
@@ -126,7 +127,7 @@ namespace Fenravio.Parsing
                 case '}':
                     return Single(TokenKind.CloseBrace);
                 case '#':
-                    return new Token(TokenKind.Error, Take(ErrorLiteral), start);
+                    return ReadError(start);
             }
 
             if (char.IsDigit(c) || c == '.')
@@ -163,6 +164,20 @@ namespace Fenravio.Parsing
         }
 
         /// <summary>
+        /// Reads an error value; "#REF!" followed by an address or a name, as Excel writes a
+        /// reference to a deleted sheet, is one error token.
+        /// </summary>
+        private Token ReadError(int start)
+        {
+            if (Take(ErrorLiteral).ToUpperInvariant() == "#REF!")
+            {
+                ReadOperand(new ParserReference());
+            }
+
+            return new Token(TokenKind.Error, _formula.Substring(start, _position - start), start);
+        }
+
+        /// <summary>
         /// Reads an address, a name, a function or a logical value after an optional prefix
         /// (whose sheets and book the given reference already holds); null when none is there.
         /// </summary>
@@ -175,7 +190,7 @@ namespace Fenravio.Parsing
             if (area.Success && !IsNameChar(start + area.Length) && SetArea(reference, area))
             {
                 _position += area.Length;
-                reference.LocationString = area.Value;
+                reference.LocationString = area.Value.Replace("$", "");
                 return new Token(TokenKind.Reference, area.Value, start, reference);
             }
 
@@ -186,6 +201,12 @@ namespace Fenravio.Parsing
             }
 
             _position += name.Length;
+            if (_position < _formula.Length && _formula[_position] == '[')
+            {
+                Take(TableSpecifier);
+                return new Token(TokenKind.Reference, _formula.Substring(start, _position - start), start);
+            }
+
             if (!prefixed && _position < _formula.Length && _formula[_position] == '(')
             {
                 _position++;

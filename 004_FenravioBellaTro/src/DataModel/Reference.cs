@@ -139,6 +139,7 @@ namespace Fenravio.BellaTro.DataModel
             Reference transferedReference = new Reference(this.Cell, this.ReferenceType, this.ReferencedCells.First().Worksheet.Name, this.LastWorksheet, null, "", this.Name, transferedMin, transferedMax);
 
             transferedReference.LocationString = transferedReference.ToString();
+            transferedReference.IsAnEntireRowOrColumn = transferedReference.CheckIfIsAnEntireRowOrColumn();
             // The new reference adds its own dependents and sheet connections, so transferring
             // twice counts the links twice.
             transferedReference.CountLinks();

@@ -1,6 +1,7 @@
 using System;
 using Fenravio.BellaTro.DataModel;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Fenravio.Parsing;
 using BellaTro.Domain.Observation;
@@ -24,7 +25,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
         /// Common constants such as unit factors, percent, months, days and thousands are never
         /// flagged.
         /// </summary>
-        private readonly List<float> _ignoredFixedNumbers = new List<float> {0, 0.01f, 1, 10, 2, 12, 100, 365, 1000};
+        private readonly List<double> _ignoredFixedNumbers = new List<double> {0, 0.01, 1, 10, 2, 12, 100, 365, 1000};
 
         /// <summary>
         /// One fixed number and the cells of each formula that contains it, with at most one cell
@@ -233,7 +234,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer
                 return analyzer
                     .FixedNumbers()
                     .Where(num => !_ignoredFixedNumbers.Contains(num))
-                    .Select(num => num.ToString()).ToList();              
+                    .Select(num => num.ToString("R", CultureInfo.InvariantCulture)).ToList();              
             }
             catch (Exception ex)
             {
