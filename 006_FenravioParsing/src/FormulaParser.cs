@@ -99,7 +99,7 @@ namespace Fenravio.Parsing
             Node node = ParseRange();
             while ((Current.Kind == TokenKind.Reference || Current.Kind == TokenKind.Function || Current.Kind == TokenKind.OpenParen) && char.IsWhiteSpace(_formula[Current.Position - 1]))
             {
-                node = new ReferencePartsNode(Current.Position - 1, new List<Node> { node, ParseRange() });
+                node = new PartsNode(Current.Position - 1, new List<Node> { node, ParseRange() });
             }
 
             return node;
@@ -126,7 +126,7 @@ namespace Fenravio.Parsing
             ParserReference first = (left as ReferenceNode)?.Reference, last = (right as ReferenceNode)?.Reference;
             if (first == null || last == null || first.MinLocation == null || last.MinLocation == null || first.Worksheet != last.Worksheet || first.LastWorksheet != last.LastWorksheet || first.FileName != last.FileName)
             {
-                return new ReferencePartsNode(position, new List<Node> { left, right });
+                return new PartsNode(position, new List<Node> { left, right });
             }
 
             var reference = new ParserReference
@@ -170,7 +170,7 @@ namespace Fenravio.Parsing
                     }
 
                     Expect(TokenKind.CloseParen);
-                    return parts.Count == 1 ? parts[0] : new ReferencePartsNode(token.Position, parts);
+                    return parts.Count == 1 ? parts[0] : new PartsNode(token.Position, parts);
                 case TokenKind.OpenBrace:
                     return ParseArray(token);
                 default:
@@ -222,7 +222,7 @@ namespace Fenravio.Parsing
             }
 
             Expect(TokenKind.CloseBrace);
-            return new ArrayNode(open.Position, items);
+            return new PartsNode(open.Position, items);
         }
 
         /// <summary>

@@ -74,11 +74,13 @@ namespace Fenravio.Parsing
     }
 
     /// <summary>
-    /// An array constant such as {1,2;3,4}.
+    /// Parts that are grouped without an operation, so they add no function and no depth: an
+    /// array constant such as {1,2;3,4}, or references joined by an intersection (" "), a union
+    /// (",") or a range (":") that is not one address.
     /// </summary>
-    internal sealed class ArrayNode : Node
+    internal sealed class PartsNode : Node
     {
-        public ArrayNode(int position, List<Node> items) : base(position)
+        public PartsNode(int position, List<Node> items) : base(position)
         {
             Items = items;
         }
@@ -102,25 +104,6 @@ namespace Fenravio.Parsing
         }
 
         public ParserReference Reference { get; }
-    }
-
-    /// <summary>
-    /// Parts joined by an intersection (" "), a union (",") or a range (":") that is not one
-    /// address; it is no operation, so it adds no function and no depth.
-    /// </summary>
-    internal sealed class ReferencePartsNode : Node
-    {
-        public ReferencePartsNode(int position, List<Node> parts) : base(position)
-        {
-            Parts = parts;
-        }
-
-        public List<Node> Parts { get; }
-
-        public override IEnumerable<Node> Children
-        {
-            get { return Parts; }
-        }
     }
 
     /// <summary>
