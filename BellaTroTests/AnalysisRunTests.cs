@@ -7,7 +7,6 @@ using BellaTro.Infrastructure.Notifications;
 using Fenravio.BellaTro.SmellAnalyzer;
 using Fenravio.BellaTro.SmellAnalyzer.DTO;
 using Fenravio.Util;
-using Ionic.Zip;
 using NPOI.XSSF.UserModel;
 using Xunit;
 
@@ -56,14 +55,7 @@ namespace BellaTroTests
         public void KeepsTheSheetOfACellThatHoldsANewerErrorValue()
         {
             var path = new SheetBuilder().Set("Data", "A1", "=B1/0").Set("Data", "B1", 2).Set("Data", "C1", "=B1*1.19").Save("book.xlsx");
-            using (var zip = ZipFile.Read(path))
-            {
-                string sheet;
-                using (var reader = new StreamReader(zip["xl/worksheets/sheet1.xml"].OpenReader()))
-                    sheet = reader.ReadToEnd();
-                zip.UpdateEntry("xl/worksheets/sheet1.xml", sheet.Replace("#DIV/0!", "#SPILL!"));
-                zip.Save();
-            }
+            SheetBuilder.ReplaceInFirstSheet(path, "#DIV/0!", "#SPILL!");
             var analyzer = new DefaultAnalyzer();
 
             analyzer.Analyze(path);

@@ -142,12 +142,9 @@ namespace BellaTroTests
         /// </summary>
         private static void LinkExternalWorkbook(string path, string placeholder, string formula, string target)
         {
+            SheetBuilder.ReplaceInFirstSheet(path, placeholder, formula);
             using (var zip = ZipFile.Read(path))
             {
-                string sheet;
-                using (var reader = new StreamReader(zip["xl/worksheets/sheet1.xml"].OpenReader()))
-                    sheet = reader.ReadToEnd();
-                zip.UpdateEntry("xl/worksheets/sheet1.xml", sheet.Replace(placeholder, formula));
                 zip.AddEntry("xl/externalLinks/externalLink1.xml",
                     "<externalLink xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><externalBook r:id=\"rId1\"><sheetNames><sheetName val=\"Sheet1\"/></sheetNames></externalBook></externalLink>");
                 zip.AddEntry("xl/externalLinks/_rels/externalLink1.xml.rels",

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Ionic.Zip;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
@@ -52,6 +53,21 @@ namespace BellaTroTests
             using (var stream = File.Create(path))
                 Workbook.Write(stream);
             return path;
+        }
+
+        /// <summary>
+        /// Replaces text in the XML of a saved .xlsx's first sheet, for what NPOI cannot write.
+        /// </summary>
+        public static void ReplaceInFirstSheet(string path, string text, string replacement)
+        {
+            using (var zip = ZipFile.Read(path))
+            {
+                string sheet;
+                using (var reader = new StreamReader(zip["xl/worksheets/sheet1.xml"].OpenReader()))
+                    sheet = reader.ReadToEnd();
+                zip.UpdateEntry("xl/worksheets/sheet1.xml", sheet.Replace(text, replacement));
+                zip.Save();
+            }
         }
 
         public static string TempDir()
