@@ -109,7 +109,7 @@ namespace BellaTroTests
 
             analyzer.Analyze(builder.Save("book.xls"));
 
-            Assert.Equal(SpreadsheetApplicationType.Excel97To2003, analyzer.GetResult().Metadata.SpreadsheetAppVersion);
+            Assert.Equal(SpreadsheetApplicationType.Undefined, analyzer.GetResult().Metadata.SpreadsheetAppVersion);
             Assert.Equal(WorkbookCalculationMode.Manual, analyzer.GetResult().Property.CalculationMode);
         }
 

@@ -6,7 +6,6 @@ namespace BellaTro.Domain.Workbook
     public enum SpreadsheetApplicationType
     {
         Undefined,
-        Excel97To2003,
         Excel2007,
         Excel2010,
         Excel2013,

@@ -30,9 +30,8 @@ namespace Fenravio.BellaTro.SmellAnalyzer.Utils
                     return SpreadsheetApplicationType.Excel2010;
                 case ExcelVersion.Version2007:
                     return SpreadsheetApplicationType.Excel2007;
-                case ExcelVersion.Version97to2003:
-                    return SpreadsheetApplicationType.Excel97To2003;
-                // Any version without its own case becomes Undefined rather than throwing.
+                // Any version without its own case, including formats older than 2007, becomes
+                // Undefined rather than throwing.
                 default:
                     return SpreadsheetApplicationType.Undefined;
             }
