@@ -36,17 +36,18 @@ namespace BellaTroTests
         {
             var hash = AuthenticationUtils.HashPassword("s3cret!");
 
+            Assert.NotEqual(hash, AuthenticationUtils.HashPassword("s3cret!"));
             Assert.True(AuthenticationUtils.IsPasswordValid(hash, "s3cret!"));
             Assert.False(AuthenticationUtils.IsPasswordValid(hash, "S3cret!"));
             Assert.False(AuthenticationUtils.IsPasswordValid(hash, ""));
         }
 
-        [Theory]
-        [InlineData("p\u00e4sswort", "9ZMgAY46AjqlJSZCC+cQzCeNnHM83dUHxKgWiLofNRA=")]
-        [InlineData(null, null)]
-        public void HashIsBase64OfSha256OfUtf8AndNullForNoPassword(string password, string expected)
+        [Fact]
+        public void StoredUnsaltedHashesStillValidateAndNoPasswordHasNoHash()
         {
-            Assert.Equal(expected, AuthenticationUtils.HashPassword(password));
+            Assert.True(AuthenticationUtils.IsPasswordValid("9ZMgAY46AjqlJSZCC+cQzCeNnHM83dUHxKgWiLofNRA=", "p\u00e4sswort"));
+            Assert.False(AuthenticationUtils.IsPasswordValid("9ZMgAY46AjqlJSZCC+cQzCeNnHM83dUHxKgWiLofNRA=", "passwort"));
+            Assert.Null(AuthenticationUtils.HashPassword(null));
         }
     }
 }

@@ -105,8 +105,10 @@ namespace BellaTro.Infrastructure.AppUtils
                 // ColorConfig.DefaultTextColorCode reads "Color.DefaultTextColorCode"; Replace
                 // removes every "Config" in the name, not just the suffix.
                 var value = GetConfig(p.PropertyType, typeof(T).Name.Replace("Config", "") + "." + p.Name);
-                // A null from a failed or unknown-type lookup makes SetValue throw for int, bool,
-                // char and Color properties, which then fails the static constructor.
+                // A null from a failed or unknown-type lookup throws for int, bool, char and Color
+                // properties, which then fails the static constructor.
+                if (value == null && p.PropertyType.IsValueType)
+                    throw new ConfigurationErrorsException("Setting for " + typeof(T).Name + "." + p.Name + " is missing or invalid.");
                 p.SetValue(configObject, value);
             }
 
