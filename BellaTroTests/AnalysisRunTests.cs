@@ -65,6 +65,18 @@ namespace BellaTroTests
         }
 
         [Fact]
+        public void TracesErrorsOfCellsThatReferenceEachOther()
+        {
+            var path = new SheetBuilder().Set("Data", "A1", "=B1/0").Set("Data", "B1", "=A1/0").Save("book.xlsx");
+            SheetBuilder.ReplaceInFirstSheet(path, "~CIRCULAR~REF~", "#DIV/0!");
+            var analyzer = new DefaultAnalyzer();
+
+            analyzer.Analyze(path);
+
+            Assert.Contains(analyzer.AnalysisController.DetectedSmells, x => x.AnalysisType == ObservationType.SecondDegreeErrorInFormula);
+        }
+
+        [Fact]
         public void PublishesTheProcessedWorkbookWithItsSmells()
         {
             var path = new SheetBuilder().Set("Data", "A1", 2).Set("Data", "B1", "=A1*1.19").Save("book.xlsx");

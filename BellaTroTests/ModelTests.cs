@@ -45,6 +45,9 @@ namespace BellaTroTests
             name = builder.Workbook.CreateName();
             name.NameName = "Rates";
             name.RefersToFormula = "Model!$A$1:$A$3";
+            name = builder.Workbook.CreateName();
+            name.NameName = "Vat";
+            name.RefersToFormula = "0.21";
             for (var i = 1; i <= 3; i++)
             {
                 builder.Set("Model", "A" + i, i + 1).Set("Model", "B" + i, "=A" + i + "*2")
@@ -55,7 +58,7 @@ namespace BellaTroTests
                 .Set("Model", "F1", "=INDIRECT(\"A1\")").Set("Model", "F2", "=A1>2")
                 .Set("Model", "K1", "=A1+1").Set("Model", "K2", "=A2+1").Set("Model", "L1", "=B1+1").Set("Model", "L2", "=B2+1")
                 .Set("Model", "K4", "=A4+1").Set("Other", "A1", "=Model!A1+Model!A2")
-                .Set("Refs", "A1", "=SUM(Model!A1:A100)").Set("Refs", "A2", "=SUM(Model:Other!A1)").Set("Refs", "A3", "=SUM(Rates)");
+                .Set("Refs", "A1", "=SUM(Model!A1:A100)").Set("Refs", "A2", "=SUM(Model:Other!A1)").Set("Refs", "A3", "=SUM(Rates)").Set("Refs", "A4", "=Vat*Model!A1");
             builder.Set("Blocks", "A1", "Name").Set("Blocks", "B1", "Amount").Set("Blocks", "A2", "x").Set("Blocks", "B2", 3)
                 .Set("Blocks", "A3", "y").Set("Blocks", "B3", 4).Set("Blocks", "C4", "=B3*2").Set("Blocks", "C5", 7).Set("Blocks", "E1", 9);
             for (var i = 1; i <= 3; i++)
@@ -145,6 +148,7 @@ namespace BellaTroTests
         [InlineData("Refs!A1", 50, "Model")]
         [InlineData("Refs!A2", 2, "Model Other")]
         [InlineData("Refs!A3", 3, "Model")]
+        [InlineData("Refs!A4", 1, "Model")]
         public void PrecedentsCoverLongRangesSheetSpansAndNames(string address, int count, string sheets)
         {
             var precedents = Get(address).GetPrecedents();
@@ -208,6 +212,16 @@ namespace BellaTroTests
             var details = new[] { cellFormat.MonetarySymbol, cellFormat.ColorUsed, cellFormat.ConditionUsed, cellFormat.DayFirst ? "day-first" : "", cellFormat.MonthFirst ? "month-first" : "" };
             var decimals = cellFormat.FormatType == FormatType.Date || cellFormat.FormatType == FormatType.Text ? "" : cellFormat.NumberOfDecimals.ToString();
             Assert.Equal(expected, string.Join(" ", new[] { cellFormat.FormatType.ToString(), decimals }.Concat(details).Where(x => !string.IsNullOrEmpty(x))));
+        }
+
+        [Fact]
+        public void AWholeNumberInTheGeneralFormatHasNoDecimals()
+        {
+            var cell = Get("Model!A1");
+
+            cell.DetermineFormatType();
+
+            Assert.Equal(0, cell.CellFormat.NumberOfDecimals);
         }
 
         [Theory]

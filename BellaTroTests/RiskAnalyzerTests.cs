@@ -22,6 +22,7 @@ namespace BellaTroTests
         [InlineData(ObservationType.NumberInFormulaSmell, "Fixed!B2", null, 2, RefactoringType.FixedNumber011SmellDoubleName, "7.5|Fixed;B3")]
         [InlineData(ObservationType.NumberInFormulaSmell, "Fixed!C1", null, 1, RefactoringType.FixedNumber012SmellName, "4;5|")]
         [InlineData(ObservationType.NumberInFormulaSmell, "Fixed!D2", null, 3, RefactoringType.FixedNumber012SmellName, "3.3;8.8|")]
+        [InlineData(ObservationType.NumberInFormulaSmell, "Fixed!E2", null, 3, RefactoringType.FixedNumber012SmellName, "2.5;0.4|")]
         [InlineData(ObservationType.FeatureEnvy, "Envy!B1", "B1", 2, RefactoringType.FeatureEnvyFile, "Data|2;Data")]
         [InlineData(ObservationType.FeatureEnvy, "Envy!B3", "B3", 2, RefactoringType.FeatureEnvySheet, "Fixed,Data|2;Fixed,Data")]
         [InlineData(ObservationType.ManyOperations, "Ops!B8", "B8", 2, RefactoringType.Generalization, "B8|2")]
@@ -51,7 +52,7 @@ namespace BellaTroTests
         [InlineData(ObservationType.InterruptedFormulaRange, "RunRow", null, 2, RefactoringType.RemoveValuesFromRange, "D2|A2;G2;D2;RunRow;1")]
         [InlineData(ObservationType.MergedCell, "Merge!A1", "A1", 1, RefactoringType.UnmergeCell, "|A1;B1;number;2;5")]
         [InlineData(ObservationType.MergedCell, "Merge!D1", "D1", 1, RefactoringType.UnmergeCellAndAlign, "|D1;F2;formula;6;C5+1")]
-        [InlineData(ObservationType.ReferenceToMergedCell, "Merge!A3", null, 1, RefactoringType.SwitchReferenceToTopLeftCell, "Merge|A1;B1")]
+        [InlineData(ObservationType.ReferenceToMergedCell, "Merge!A3", null, 1, RefactoringType.SwitchReferenceToTopLeftCell, "Merge;A1;B1|A1;B1")]
         [InlineData(ObservationType.SumIncludesSubtotals, "Sub!A5", null, 1, RefactoringType.FixSumIncludesSubtotals, "|A4;A1")]
         [InlineData(ObservationType.ConditionalComplexity, "Cond!B1", "B1", 2, RefactoringType.ConditionalIf, "|B1")]
         [InlineData(ObservationType.UnexpectedRange, "Range!B1", "B1", 1, RefactoringType.ExpandTheArguments, "A1:A7;A2:A7;B1|A1:A7;B1")]
@@ -105,7 +106,7 @@ namespace BellaTroTests
         private static List<Smell> AnalyzeWorkbook()
         {
             var book = new SheetBuilder();
-            Fill(book, "Fixed", "A1", 1, "A2", 2, "A3", 3, "B1", "=A1*1.19", "B2", "=A2*7.5", "B3", "=A3+7.5", "C1", "=A1*4+5", "C2", "=A2*100", "D1", "=A1*3.3", "D2", "=A2*3.3+8.8");
+            Fill(book, "Fixed", "A1", 1, "A2", 2, "A3", 3, "B1", "=A1*1.19", "B2", "=A2*7.5", "B3", "=A3+7.5", "C1", "=A1*4+5", "C2", "=A2*100", "D1", "=A1*3.3", "D2", "=A2*3.3+8.8", "E1", "=A1*2.5+0.4", "E2", "=A3*2.5+0.4");
             Fill(book, "Data", "A1", 1, "A2", 2, "A3", 3);
             Fill(book, "Envy", "A1", 5, "B1", "=Data!A1+Data!A2+Data!A3+A1", "B2", "=Data!A1+A1", "B3", "=Data!A1+Data!A2+Fixed!A1+Fixed!A2");
             Fill(book, "Ops", "A1", 4, "A2", 5, "A3", 6, "B1", "=A1--A1", "B2", "=A1*-A1", "B3", "=A1---A1", "B4", "=A1-+A1", "B5", "=A1*--A1", "B6", "=A1&\"a--b\"",

@@ -90,7 +90,7 @@ namespace Fenravio.BellaTro.CloneDetection
 
         public override string ToString()
         {
-            return Description + " size: " + Size + ", differentValues: " + DifferentValues + ", match: " + Match + ", formatDifferences: (" + FormatDifferences.ToString() + "; " + (GetFormatWeight()).ToString() + "), clones in file: " + ClonesInFile;
+            return Description + " size: " + Size + ", differentValues: " + DifferentValues + ", match: " + Match + ", formatDifferences: (" + PrintFormatDifferences() + "; " + (GetFormatWeight()).ToString() + "), clones in file: " + ClonesInFile;
         }
 
 

@@ -436,8 +436,8 @@ namespace Fenravio.BellaTro.DataModel
                     decimal reducedContent = content - Math.Truncate(content);
                     // We convert it back to a string
                     string reducedString = reducedContent.ToString(CultureInfo.InvariantCulture);
-                    // And count the number of elements after the decimal point.
-                    return reducedString.Count() - 2;
+                    // And count the number of elements after the decimal point; a whole number prints as "0".
+                    return reducedString.Contains('.') ? reducedString.Count() - 2 : 0;
                 }
                 // We cannot convert the string to a number, or determine the number of decimals. Won't be used anyway.
                 return -1;
@@ -519,9 +519,8 @@ namespace Fenravio.BellaTro.DataModel
                     // Named ranges reuse the Reference object from the spreadsheet-wide lookup,
                     // and its Cell is pointed at this cell.
                     Worksheet.Spreadsheet.NamedRangesLookup.TryGetValue(parserRef.Name, out reference);
-                    // An unknown name ends the whole loop, so references listed after it are not
-                    // added either.
-                    if (reference == null) return; // unknown name
+                    // An unknown name is skipped; references listed after it are still added.
+                    if (reference == null) continue; // unknown name
                     reference.Cell = this;
                 }
                 else

@@ -205,6 +205,7 @@ namespace Fenravio.BellaTro.DataModel
 
                 Dictionary<int, string> extFiles = null;
                 FileStream fs = new FileStream(System.IO.Path.Combine(dir, "xl\\externalLinks\\_rels\\externalLink1.xml.rels"), FileMode.Open, FileAccess.Read);
+                fs.Close();
                 return extFiles;
             }
             else

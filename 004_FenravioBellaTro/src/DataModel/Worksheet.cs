@@ -735,7 +735,7 @@ namespace Fenravio.BellaTro.DataModel
                 {
                     FileStream inputStream = new FileStream(Path.Combine(path, dirpath), FileMode.Open, FileAccess.Read);
 
-                    using (var reader = System.Xml.XmlReader.Create(inputStream))
+                    using (var reader = System.Xml.XmlReader.Create(inputStream, new System.Xml.XmlReaderSettings { CloseInput = true }))
                     {
                         reader.MoveToContent();
                         while (reader.Read())
@@ -773,7 +773,7 @@ namespace Fenravio.BellaTro.DataModel
                     {
                         FileStream inputStream = new FileStream(Path.Combine(path, dirpath2), FileMode.Open, FileAccess.Read);
                         chart = new Chart();
-                        using (var reader = System.Xml.XmlReader.Create(inputStream))
+                        using (var reader = System.Xml.XmlReader.Create(inputStream, new System.Xml.XmlReaderSettings { CloseInput = true }))
                         {
                             reader.MoveToContent();
                             while (reader.Read())
@@ -884,7 +884,7 @@ namespace Fenravio.BellaTro.DataModel
                 {
                     FileStream inputStream = new FileStream(Path.Combine(path, filePath), FileMode.Open, FileAccess.Read);
 
-                    using (var reader = System.Xml.XmlReader.Create(inputStream))
+                    using (var reader = System.Xml.XmlReader.Create(inputStream, new System.Xml.XmlReaderSettings { CloseInput = true }))
                     {
                         reader.MoveToContent();
                         while (reader.Read())
@@ -902,11 +902,9 @@ namespace Fenravio.BellaTro.DataModel
                                     reader.MoveToNextAttribute();
                                     var relationship = reader.Value;
                                     // Characters 3 to 13 of a Target such as
-                                    // "../pivotTables/pivotTable3.xml" are "pivotTables". A Target
-                                    // shorter than 14 characters makes Substring throw, and the
-                                    // empty catch then stops reading the rest of the relationships
-                                    // part.
-                                    if (relationship.Substring(3, 11) == "pivotTables")
+                                    // "../pivotTables/pivotTable3.xml" are "pivotTables". A shorter
+                                    // Target is skipped and the next relationships are still read.
+                                    if (relationship.Length >= 14 && relationship.Substring(3, 11) == "pivotTables")
                                     {
                                         // Dropping the last four characters removes ".xml", and
                                         // the first 25 characters are "../pivotTables/pivotTable".
@@ -938,7 +936,7 @@ namespace Fenravio.BellaTro.DataModel
                     var inputStream = new FileStream(Path.Combine(path, dirpath2), FileMode.Open, FileAccess.Read);
                     try
                     {
-                        using (var reader = System.Xml.XmlReader.Create(inputStream))
+                        using (var reader = System.Xml.XmlReader.Create(inputStream, new System.Xml.XmlReaderSettings { CloseInput = true }))
                         {
                             reader.MoveToContent();
                             while (reader.Read())
@@ -971,7 +969,7 @@ namespace Fenravio.BellaTro.DataModel
                     var cacheStream = new FileStream(Path.Combine(path, dirpath3), FileMode.Open, FileAccess.Read);
                     try
                     {
-                        using (var reader = System.Xml.XmlReader.Create(cacheStream))
+                        using (var reader = System.Xml.XmlReader.Create(cacheStream, new System.Xml.XmlReaderSettings { CloseInput = true }))
                         {
                             reader.MoveToContent();
                             while (reader.Read())

@@ -167,10 +167,10 @@ namespace Fenravio.BellaTro.SmellAnalyzer
             
             foreach(var riskyCell in riskyCells)
             {                
-                // A cell counts as covered if another risky cell's numbers include all of its own.
-                // Only the cell with the widest set is reported, so the same group of numbers
-                // isn't flagged twice.
-                var similarCells = riskyCells.Where(x => x != riskyCell && x.FixedNumbers.ContainsAll(riskyCell.FixedNumbers));
+                // A cell counts as covered if another risky cell that is not covered itself holds all
+                // of its numbers. Only the cell with the widest set is reported, and of cells with
+                // the same set only the last, so the same group of numbers is flagged once.
+                var similarCells = riskyCells.Where(x => x != riskyCell && !coveredCells.Contains(x) && x.FixedNumbers.ContainsAll(riskyCell.FixedNumbers));
                 if (riskyCells.Any(similarCells.Contains))
                 {
                     coveredCells.Add(riskyCell);

@@ -24,22 +24,23 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
 
         /// <summary>
         /// Follows the first error-valued precedent down the chain and returns the deepest one;
-        /// returns null when no precedent holds an error. A cycle of error-valued precedents would
-        /// recurse without end.
+        /// returns null when no precedent holds an error. In a cycle of error-valued precedents the
+        /// chain stops before a cell it has already passed.
         /// </summary>
-        protected Cell GetErrorSource(Cell cell)
+        protected Cell GetErrorSource(Cell cell, ISet<Cell> visited = null)
         {
+            visited = visited ?? new HashSet<Cell> { cell };
             var precedents = cell.GetPrecedents();
             if (precedents == null || precedents.Count == 0)
             {
                 return null;
             }
             var prec = precedents.FirstOrDefault(precedent => Errors.Contains(precedent.Content));
-            if (prec == null)
+            if (prec == null || !visited.Add(prec))
             {
                 return null;
             }
-            var source = GetErrorSource(prec);
+            var source = GetErrorSource(prec, visited);
             return source ?? prec;
         }
     }

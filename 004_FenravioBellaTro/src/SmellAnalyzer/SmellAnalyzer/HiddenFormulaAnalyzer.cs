@@ -50,12 +50,11 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
                 .GroupBy(x => x.IsMerged ? x.MergedRange.ToString() : x.Location.ToString())
                 .Select(x => x.First())
                 .ToList();
-            // Take runs before the sort, so the five shown are the first five in list order, then
-            // sorted for display.
+            // The five shown are the top-left ones, by row and then column, as is the anchor cell.
             var cellDescriptions = riskCells
-                .Take(NumberOfShownInExplanationRanges)
                 .OrderBy(x => x.Location.Row)
                 .ThenBy(x => x.Location.Column)
+                .Take(NumberOfShownInExplanationRanges)
                 .Select(x => x.IsMerged ? x.MergedRange.ToString() : x.Location.ToString())
                 .ToList();
             // The count covers all deduplicated cells, including those beyond the five shown.

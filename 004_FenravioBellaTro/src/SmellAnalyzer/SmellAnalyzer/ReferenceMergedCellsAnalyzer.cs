@@ -38,7 +38,7 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer
                 {
                     var execusedCell = source.Key;
                     var refactoringType = RefactoringType.SwitchReferenceToTopLeftCell;
-                    var refactoringArgs = GetRefactoringArguments(execusedCell);
+                    var refactoringArgs = GetRefactoringArguments(refCell);
                     var explanationArgs = GetExplanationArguments(refCell);
                     var smell = new Smell(ObservationType.ReferenceToMergedCell, execusedCell, RiskSourceType.MergedCellReference,
                         DefaultRiskValue, refactoringType, refactoringArgs, explanationArgs);

@@ -18,9 +18,9 @@ namespace Fenravio.BellaTro.SmellAnalyzer.SmellAnalyzer.DoubleOperator
         private List<string> IgnoredRepetitions = new List<string>{ "/-", "*-", "+-"};
         /// <summary>
         /// Strings are removed first so that operators inside text literals such as "a--b" are not
-        /// reported.
+        /// reported. An empty literal or an escaped quote ("") matches as a literal of its own.
         /// </summary>
-        private const string StringsPattern = @"\""[^\""]+\""";
+        private const string StringsPattern = @"\""[^\""]*\""";
 
         public IList<OperatorRepetition> GetOperatorRepetitions(string repetitionSource)
         {
