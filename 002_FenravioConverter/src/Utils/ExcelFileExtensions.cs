@@ -14,7 +14,7 @@ namespace Fenravio.Converter.Utils
             string newFilename)
         {
             // Library errors in the load or save are caught here and trigger the Interop fallback.
-            // Failures inside the fallback are logged but not rethrown, so callers never see them.
+            // Failures inside the fallback are logged and rethrown, so callers see them.
             try
             {
                 excelFile = GemBox.Spreadsheet.ExcelFile.Load(filename);
@@ -54,6 +54,7 @@ namespace Fenravio.Converter.Utils
             {
                 Logger.LogException(N.LogLevel.Error, "Conversion to xlsx via Interop failed for [File: {0}] with [Exception: {1}]. " + filename,
                     ex);
+                throw;
             }
             finally
             {
