@@ -332,8 +332,7 @@ namespace Fenravio.Util
             string result = "";
             string previous = "";
 
-            // All spaces are removed, including spaces inside quoted strings.
-            formula = formula.Replace(" ", "");
+            // Spaces outside quoted strings are dropped below; those inside are kept.
             if (formula == "")
                 return "";
 
@@ -385,6 +384,8 @@ namespace Fenravio.Util
                                 {
                                     previous += c;
                                 }
+                                break;
+                            case ' ':
                                 break;
                             default:
                                 previous += c;
